@@ -11,7 +11,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Resources;
 using System.Windows.Threading;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using Microsoft.Kinect;
 using NLog;
 using NLog.Config;
@@ -50,6 +50,7 @@ namespace PresentationAid
         private readonly DispatcherTimer dispatcherTimer;
         private ApplicationIconType applicationIconType;
         private bool hasMovedToTray;
+        private bool isPresenterLost;
         private DateTime notTrackedFirstGesture;
         private int notTrackedNoticeCount;
         private Skeleton[] skeletons;
@@ -513,6 +514,44 @@ namespace PresentationAid
             }
         }
 
+        private void OnSkeletonFrameReady(object sender, SkeletonFrameReadyEventArgs e)
+        {
+            using (SkeletonFrame frame = e.OpenSkeletonFrame())
+            {
+                if (frame == null)
+                {
+                    return;
+                }
+                skeletons = new Skeleton[frame.SkeletonArrayLength];
+                frame.CopySkeletonDataTo(skeletons);
+            }
+
+            GestureEngine engine = KinectSensorManager.Instance.GestureEngine;
+            bool presenterLost = engine.IsInSlideshow
+                && SettingManager.Instance.NoPresenterOverlay
+                && !skeletons.Any(s => s.TrackingState == SkeletonTrackingState.Tracked && engine.IsInControl(s.TrackingId));
+            // The notice opens once when the presenter is lost and closes once they are tracked
+            // again, not on every frame.
+            if (presenterLost == isPresenterLost)
+            {
+                return;
+            }
+            isPresenterLost = presenterLost;
+            Logger.Debug("Event: SkeletonFrameReady - PresenterLost: {0}, ControlId: {1}", presenterLost, engine.ControlId);
+            if (presenterLost)
+            {
+                DisplayOverlayWindow(
+                    "Images/Other/presenter.png",
+                    "Where is the presenter?",
+                    "Kinect™ sensor cannot see the person in control of the presentation. Please step back in front of the sensor.",
+                    0);
+            }
+            else
+            {
+                ForceCloseOverlayWindow();
+            }
+        }
+
         private void PresentationTrayMenuItemClick(object sender, RoutedEventArgs e)
         {
             Logger.Debug("Event: PresentationTrayMenuItemClick - IsVisible: {0}", IsVisible);
@@ -542,8 +581,9 @@ namespace PresentationAid
         }
 
         /// <summary>
-        /// The three presentation steps report one of "error", "warning2" or "check"; an error
-        /// outranks a warning, and ready needs all three checks.
+        /// The three presentation steps report one of "error", "warning" or "check"
+        /// (GetStepSetting reads the "warning2" icon as "warning"); an error outranks a warning,
+        /// and ready needs all three checks.
         /// </summary>
         private void Update(object sender, EventArgs e)
         {
@@ -569,7 +609,7 @@ namespace PresentationAid
                 // ready next time.
                 hasMovedToTray = false;
             }
-            else if (all.Any(s=> s == "warning2"))
+            else if (all.Any(s=> s == "warning"))
             {
                 if (applicationIconType != ApplicationIconType.Warning)
                 {

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using NLog;
 
 namespace PresentationAid.Control

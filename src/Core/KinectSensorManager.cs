@@ -265,6 +265,22 @@ namespace PresentationAid.Core
             DepthFrameReady(sender, e);
         }
 
+        private void KinectRuntimeSkeletonFrameReady(object sender, SkeletonFrameReadyEventArgs e)
+        {
+            using (SkeletonFrame frame = e.OpenSkeletonFrame())
+            {
+                if (frame == null)
+                {
+                    return;
+                }
+                // Kept for IsTracking, which reads the latest frame's skeletons.
+                skeletons = new Skeleton[frame.SkeletonArrayLength];
+                frame.CopySkeletonDataTo(skeletons);
+                GestureController.Recognize(frame);
+            }
+            SkeletonFrameReady(sender, e);
+        }
+
         private void KinectSensorsOnStatusChanged(object sender, StatusChangedEventArgs statusChangedEventArgs)
         {
             // Any status change reported for the active sensor closes it, whatever the new status.

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Reflection;
 using System.Windows;
 using NLog;
 
@@ -12,6 +13,7 @@ namespace PresentationAid.Dialog
         {
             Logger.Trace("Init: About");
             InitializeComponent();
+            VersionTextBlock.Text = "Version " + Assembly.GetExecutingAssembly().GetName().Version;
         }
 
         /// <summary>

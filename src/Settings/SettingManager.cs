@@ -219,7 +219,8 @@ namespace PresentationAid.Settings
          var reader = new FileStream(file, FileMode.Open);
          var newSettings = (SettingManager)serializer.Deserialize(reader);
          // Replaces the singleton with the deserialized object; references to Instance taken
-         // before this call keep the old values.
+         // before this call keep the old values. The new object keeps saving to the XML file.
+         newSettings.useXml = true;
          instance = newSettings;
          reader.Close();
       }

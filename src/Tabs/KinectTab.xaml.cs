@@ -67,6 +67,7 @@ namespace PresentationAid.Tabs
       KinectSensorManager.Instance.DepthFrameReady += this.OnDepthFrameReady;
       KinectSensorManager.Instance.SkeletonFrameReady += this.OnSkeletonFrameReady;
       KinectSensor.KinectSensors.StatusChanged += this.OnKinectSensorsStatusChanged;
+      this.ElevationControl.ElevationChanged += this.ElevationControlOnElevationChanged;
 
       this.LoadKinectSensors();
 
@@ -245,10 +246,10 @@ namespace PresentationAid.Tabs
         foreach (var sensor in KinectSensor.KinectSensors)
         {
           var friendlyName = (i + 1) + ": " + sensor.Status;
-          var iconUri = "/Resources/Images/Icons/xbox360-icon.png";
+          var iconUri = "Resources/Images/Icons/xbox360-icon.png";
           if (sensor.IsWindowsKinect())
           {
-            iconUri = "/Resources/Images/Icons/windows-icon.png";
+            iconUri = "Resources/Images/Icons/windows-icon.png";
           }
 
           // A sensor that is running while the manager has not initialized any sensor is shown as
@@ -263,7 +264,7 @@ namespace PresentationAid.Tabs
           // Sensors that are not Connected get the disabled icon but stay selectable.
           if (sensor.Status != KinectStatus.Connected)
           {
-            iconUri = sensor.IsWindowsKinect() ? "/Resources/Images/Icons/windows-icon-disabled.png" : "/Resources/Images/Icons/xbox360-icon-disabled.png";
+            iconUri = sensor.IsWindowsKinect() ? "Resources/Images/Icons/windows-icon-disabled.png" : "Resources/Images/Icons/xbox360-icon-disabled.png";
           }
 
           var item = this.CreateComboBoxItem(iconUri, 24, friendlyName, deviceId);
@@ -340,6 +341,26 @@ namespace PresentationAid.Tabs
       // real angle.
       this.ElevationControl.ElevationAngle = KinectSensorManager.Instance.ElevationAngle;
       this.LoadKinectSensors();
+    }
+
+    private void OnSkeletonFrameReady(object sender, SkeletonFrameReadyEventArgs e)
+    {
+      if (!this.isSkeleton)
+      {
+        return;
+      }
+
+      using (var frame = e.OpenSkeletonFrame())
+      {
+        if (frame == null)
+        {
+          return;
+        }
+
+        var skeletons = new Skeleton[frame.SkeletonArrayLength];
+        frame.CopySkeletonDataTo(skeletons);
+        this.skeletonDisplayManager.Draw(skeletons, this.isSeated);
+      }
     }
 
     private void OnKinectSensorsStatusChanged(object sender, StatusChangedEventArgs e)

@@ -319,6 +319,18 @@ namespace PresentationAid.Tabs
             SetStepSetting(1, "check", "Connected and configured Microsoft Kinect™ sensor.");
         }
 
+        private void OnSkeletonFrameReady(object sender, SkeletonFrameReadyEventArgs args)
+        {
+            if (KinectSensorManager.Instance.IsTracking)
+            {
+                SetStepSetting(2, "check", "Kinect™ sensor can see the presenter.");
+            }
+            else
+            {
+                SetStepSetting(2, "error", "Stand in front of the Kinect™ sensor.");
+            }
+        }
+
         #endregion
 
 

@@ -19,6 +19,19 @@ namespace PresentationAid.Lib.GestureControllers
 			gestureController.GestureRecognized += OnGestureRecognized; // Sets up our GestureRecognized event handler
 		}
 
+		public override void Recognize(SkeletonFrame frame)
+		{
+			skeletons = new Skeleton[frame.SkeletonArrayLength];
+			frame.CopySkeletonDataTo(skeletons);
+			foreach (Skeleton skeleton in skeletons)
+			{
+				if (skeleton.TrackingState == SkeletonTrackingState.Tracked)
+				{
+					gestureController.UpdateAllGestures(skeleton);
+				}
+			}
+		}
+
 		#region Methods
 
 		private void OnGestureRecognized(object sender, GestureEventArgs e)

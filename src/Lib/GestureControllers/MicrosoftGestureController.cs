@@ -38,5 +38,12 @@ namespace PresentationAid.Lib.GestureControllers
 
 			return recognizer;
 		}
+
+		public override void Recognize(SkeletonFrame frame)
+		{
+			skeletons = new Skeleton[frame.SkeletonArrayLength];
+			frame.CopySkeletonDataTo(skeletons);
+			swipeGestureRecognizer.Recognize(this, frame, skeletons);
+		}
 	}
 }

@@ -39,6 +39,14 @@ namespace PresentationAid.Lib.GestureControllers
             gestureControllers.Add(controller);
         }
 
+        public void Recognize(SkeletonFrame frame)
+        {
+            foreach (IGestureController controller in gestureControllers)
+            {
+                controller.Recognize(frame);
+            }
+        }
+
         private void OnGestureRecognized(object sender, GestureEventArgs e)
         {
             Logger.Info("Event: GestureRecognized - Gesture: {0}, Sender: {1}", e.Command.ToString(), sender.GetType().Name);

@@ -20,6 +20,17 @@ namespace PresentationAid.Lib.GestureControllers
             multiplePostureDetector.PostureDetected += OnPostureDetected;
         }
 
+		public override void Recognize(SkeletonFrame frame)
+		{
+			skeletons = new Skeleton[frame.SkeletonArrayLength];
+			frame.CopySkeletonDataTo(skeletons);
+			// Skeletons that are not fully tracked are skipped by the detector itself.
+			foreach (Skeleton skeleton in skeletons)
+			{
+				multiplePostureDetector.TrackPostures(skeleton);
+			}
+		}
+
 		private void OnPostureDetected(string posture, int trackingId)
 		{
 			Logger.Debug("EventDetail: PostureDetected - Posture: {0}", posture);

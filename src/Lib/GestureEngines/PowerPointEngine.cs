@@ -25,11 +25,9 @@ namespace PresentationAid.Lib.GestureEngines
             Logger.Trace("Init: PowerPointEngine");
             keyMapping = new Dictionary<GestureCommand, SlideShowCommand>();
 
-            // Resolves the COM class by CLSID at runtime and creates the application through
-            // Activator.
-            Type appType = Type.GetTypeFromCLSID(new Guid("91493441-5A91-11CF-8700-00AA0060263B"));
-
-            powerPointInstance = (Application)Activator.CreateInstance(appType);
+            // Creates the application through the interop's Application class, which the
+            // PowerPoint stand-in in stubs/ implements in memory.
+            powerPointInstance = new Application();
             Logger.Trace("InitDetail: PowerPointEngine - CreateSettings");
             EngineSettings = new PowerPointSettings(this);
         }

@@ -147,7 +147,7 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
                 this.keystrokeEngine.SetMapping((GestureCommand)row, (Key)(test.SelectedIndex - 1)); // Shifting the Key down by 1
             }
             //Special Case: Check to see if the Control Gesture was unchecked, release the hold
-            if (row == (int)keystrokeEngine.ControlGesture && test.SelectedIndex == 0)
+            if (row == (int)keystrokeEngine.ControlGesture && test.SelectedIndex != 0)
             {
                 this.keystrokeEngine.ControlGesture = GestureCommand.None;
             }
@@ -282,7 +282,7 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
                 this.powerPointEngine.SetMapping((GestureCommand)row, (SlideShowCommand)(test.SelectedIndex - 1)); // Shifting the SlideshowCommand down by 1
             }
             //Special Case: Check to see if the Control Gesture was unchecked, release the hold
-            if (row == (int)this.powerPointEngine.ControlGesture)
+            if (row == (int)this.powerPointEngine.ControlGesture && test.SelectedIndex != 0)
             {
                 this.powerPointEngine.ControlGesture = GestureCommand.None;
             }

@@ -1,0 +1,10 @@
+namespace PresentationAid.Lib.Enums
+{
+    public enum ApplicationIconType
+    {
+        None,
+        Ready,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,10 @@
+namespace PresentationAid.Lib.Enums
+{
+    public enum SlideShowCommand
+    {
+        None = 0,
+        StartStopSlideshow,
+        NextSlide,
+        PreviousSlide
+    }
+}
