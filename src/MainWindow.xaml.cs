@@ -420,13 +420,14 @@ namespace PresentationAid
                 CustomLoggerTarget.Instance.Rule = new LoggingRule("*", LogLevel.Info, debugAsyncLogger);
                 LogManager.Configuration.AddTarget("debugTab", debugAsyncLogger);
                 LogManager.Configuration.LoggingRules.Add(CustomLoggerTarget.Instance.Rule);
-                LogManager.Configuration.Reload();
+                // Loggers that already exist take up changed rules only when reconfigured.
+                LogManager.ReconfigExistingLoggers();
             }
             else
             {
                 LogManager.Configuration.LoggingRules.Remove(CustomLoggerTarget.Instance.Rule);
                 LogManager.Configuration.RemoveTarget("debugTab");
-                LogManager.Configuration.Reload();
+                LogManager.ReconfigExistingLoggers();
             }
         }
         #endregion
