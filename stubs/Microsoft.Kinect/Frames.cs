@@ -118,11 +118,11 @@ namespace Microsoft.Kinect
         }
     }
 
-    public class ColorImageFrame : IDisposable
+    public abstract class ImageFrame<T> : IDisposable
     {
-        private readonly byte[] pixels;
+        private readonly T[] pixels;
 
-        internal ColorImageFrame(int width, int height, byte[] pixels)
+        internal ImageFrame(int width, int height, T[] pixels)
         {
             Width = width;
             Height = height;
@@ -137,36 +137,7 @@ namespace Microsoft.Kinect
             get { return pixels.Length; }
         }
 
-        public void CopyPixelDataTo(byte[] pixelData)
-        {
-            Array.Copy(pixels, pixelData, pixels.Length);
-        }
-
-        public void Dispose()
-        {
-        }
-    }
-
-    public class DepthImageFrame : IDisposable
-    {
-        private readonly short[] pixels;
-
-        internal DepthImageFrame(int width, int height, short[] pixels)
-        {
-            Width = width;
-            Height = height;
-            this.pixels = pixels;
-        }
-
-        public int Width { get; }
-        public int Height { get; }
-
-        public int PixelDataLength
-        {
-            get { return pixels.Length; }
-        }
-
-        public void CopyPixelDataTo(short[] pixelData)
+        public void CopyPixelDataTo(T[] pixelData)
         {
             Array.Copy(pixels, pixelData, pixels.Length);
         }
@@ -177,50 +148,81 @@ namespace Microsoft.Kinect
     }
 
     /// <summary>
+    /// BGR32 pixels.
+    /// </summary>
+    public class ColorImageFrame : ImageFrame<byte>
+    {
+        internal ColorImageFrame(int width, int height, byte[] pixels)
+            : base(width, height, pixels)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Distances in millimetres, shifted left by three player-index bits.
+    /// </summary>
+    public class DepthImageFrame : ImageFrame<short>
+    {
+        internal DepthImageFrame(int width, int height, short[] pixels)
+            : base(width, height, pixels)
+        {
+        }
+    }
+
+    /// <summary>
     /// Each handler of a frame event may open the frame, and each gets its own copy.
     /// </summary>
-    public class ColorImageFrameReadyEventArgs : EventArgs
+    public abstract class FrameReadyEventArgs<T> : EventArgs
     {
-        private readonly Func<ColorImageFrame> open;
+        private readonly Func<T> open;
 
-        internal ColorImageFrameReadyEventArgs(Func<ColorImageFrame> open)
+        internal FrameReadyEventArgs(Func<T> open)
         {
             this.open = open;
+        }
+
+        protected T Open()
+        {
+            return open();
+        }
+    }
+
+    public class ColorImageFrameReadyEventArgs : FrameReadyEventArgs<ColorImageFrame>
+    {
+        internal ColorImageFrameReadyEventArgs(Func<ColorImageFrame> open)
+            : base(open)
+        {
         }
 
         public ColorImageFrame OpenColorImageFrame()
         {
-            return open();
+            return Open();
         }
     }
 
-    public class DepthImageFrameReadyEventArgs : EventArgs
+    public class DepthImageFrameReadyEventArgs : FrameReadyEventArgs<DepthImageFrame>
     {
-        private readonly Func<DepthImageFrame> open;
-
         internal DepthImageFrameReadyEventArgs(Func<DepthImageFrame> open)
+            : base(open)
         {
-            this.open = open;
         }
 
         public DepthImageFrame OpenDepthImageFrame()
         {
-            return open();
+            return Open();
         }
     }
 
-    public class SkeletonFrameReadyEventArgs : EventArgs
+    public class SkeletonFrameReadyEventArgs : FrameReadyEventArgs<SkeletonFrame>
     {
-        private readonly Func<SkeletonFrame> open;
-
-        public SkeletonFrameReadyEventArgs(Func<SkeletonFrame> open)
+        internal SkeletonFrameReadyEventArgs(Func<SkeletonFrame> open)
+            : base(open)
         {
-            this.open = open;
         }
 
         public SkeletonFrame OpenSkeletonFrame()
         {
-            return open();
+            return Open();
         }
     }
 }
