@@ -67,14 +67,12 @@ namespace System.AutoUpdate.Sources
         private readonly string url;
         private readonly string method;
 
+        /// <param name="name">The name of the list, which only labels the source.</param>
         public TextWebSource(string url, string name, string method)
         {
             this.url = url;
             this.method = method.ToUpperInvariant();
-            Name = name;
         }
-
-        public string Name { get; }
 
         public IEnumerable<Version> GetVersions()
         {
