@@ -459,9 +459,9 @@ namespace PresentationAid
                 }
                 else
                 {
-                    // Past the 30-second window the count keeps growing and is never reset here,
-                    // so the overlay is not shown again until something else resets the count.
-                    notTrackedNoticeCount++;
+                    // Past the 30-second window this gesture starts a new run, and with it a new
+                    // window.
+                    notTrackedNoticeCount = 1;
                     
                 }
 
