@@ -12,7 +12,7 @@ namespace PresentationAid {
             Logger.Info("Event: ApplicationStartup");
             PresentationAid.Settings.SettingManager.Instance.LoadSettings(false);
             Logger.Trace("EventDetail: ApplicationStartup - AutoUpdate");
-            System.AutoUpdate.Managers.SourceManager.Instance.Sources.Add(new System.AutoUpdate.Sources.TextWebSource("http://www.updates.example/update/PresentationAid", "versionList", "get"));
+            System.AutoUpdate.Managers.SourceManager.Instance.Sources.Add(new System.AutoUpdate.Sources.TextWebSource("https://www.updates.example/update/PresentationAid", "versionList", "get"));
             System.AutoUpdate.Managers.UpdateManager.Instance.Clean();
             Logger.Debug("Event: ApplicationStartup - CheckForUpdate: {0}", PresentationAid.Settings.SettingManager.Instance.AutoUpdate);
             if (PresentationAid.Settings.SettingManager.Instance.AutoUpdate) {

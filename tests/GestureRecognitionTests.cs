@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Threading;
 using Microsoft.Kinect;
 using PresentationAid.Lib.Enums;
 using PresentationAid.Lib.GestureControllers;
@@ -16,7 +15,7 @@ namespace PresentationAid.Tests
     {
         private const int PersonId = 7;
 
-        private readonly MultiplexingGestureController controller = new MultiplexingGestureController { BlockSize = 50 };
+        private readonly MultiplexingGestureController controller = new MultiplexingGestureController();
         private readonly List<(GestureCommand, int)> recognized = new List<(GestureCommand, int)>();
         private long timestamp;
 
@@ -38,15 +37,10 @@ namespace PresentationAid.Tests
         [MemberData(nameof(Postures))]
         public void HeldPostureRaisesItsCommand(GestureCommand command, SkeletonPoint leftHand, SkeletonPoint rightHand)
         {
-            // The person's first gesture opens a block; the same gesture after it comes out.
-            for (var attempt = 0; attempt < 2; attempt++)
+            Feed(Person(PersonId, LeftRest, RightRest));
+            for (var frame = 0; frame < 11; frame++)
             {
-                Feed(Person(PersonId, LeftRest, RightRest));
-                for (var frame = 0; frame < 11; frame++)
-                {
-                    Feed(Person(PersonId, leftHand, rightHand));
-                }
-                Thread.Sleep(80);
+                Feed(Person(PersonId, leftHand, rightHand));
             }
 
             Assert.Equal(new[] { (command, PersonId) }, recognized);
@@ -58,14 +52,10 @@ namespace PresentationAid.Tests
         public void SweptHandRaisesSwipe(GestureCommand command, float start, float step)
         {
             var right = command == GestureCommand.SwipeRight;
-            for (var attempt = 0; attempt < 2; attempt++)
+            for (var frame = 0; frame < 10; frame++)
             {
-                for (var frame = 0; frame < 10; frame++)
-                {
-                    var hand = Point(start + step * frame, 0);
-                    Feed(right ? Person(PersonId, LeftRest, hand) : Person(PersonId, hand, RightRest));
-                }
-                Thread.Sleep(80);
+                var hand = Point(start + step * frame, 0);
+                Feed(right ? Person(PersonId, LeftRest, hand) : Person(PersonId, hand, RightRest));
             }
 
             Assert.Equal(new[] { (command, PersonId) }, recognized);

@@ -31,6 +31,10 @@ namespace PresentationAid.Tests
                 detector.TrackPostures(Person(1, OverHead, RightRest));
             }
             Assert.Equal(new[] { "LeftHandOverHead" }, detected);
+
+            // One frame of another posture is noise and starts a new count.
+            detector.TrackPostures(Person(1, LeftRest, OverHead));
+            Assert.Equal(new[] { "LeftHandOverHead" }, detected);
         }
 
         [Theory]
@@ -82,16 +86,13 @@ namespace PresentationAid.Tests
             source.Raise(GestureCommand.Wave, 1);
             source.Raise(GestureCommand.SwipeLeft, 1);
             source.Raise(GestureCommand.SwipeRight, 2);
-            Assert.Empty(recognized);
+            Assert.Equal(new[] { (GestureCommand.Wave, 1), (GestureCommand.SwipeRight, 2) }, recognized);
 
             Thread.Sleep(150);
             source.Raise(GestureCommand.SwipeRight, 1);
             source.Raise(GestureCommand.SwipeLeft, 1);
-            Assert.Equal(new[] { (GestureCommand.Wave, 1) }, recognized);
-
-            Thread.Sleep(150);
-            source.Raise(GestureCommand.SwipeLeft, 1);
-            Assert.Equal(new[] { (GestureCommand.Wave, 1), (GestureCommand.SwipeLeft, 1) }, recognized);
+            Assert.Equal((GestureCommand.SwipeRight, 1), recognized[2]);
+            Assert.Equal(3, recognized.Count);
         }
 
         private class GestureSource : IGestureController

@@ -37,6 +37,8 @@ namespace PresentationAid.Tests
         [Fact]
         public void XmlFileKeepsChangedValues()
         {
+            SettingManager.Instance.LoadSettings(false);
+            SettingManager.Instance.Language = 3;
             File.WriteAllText(Path.Combine(Home, "settings.xml"), "<SettingManager><Language>5</Language></SettingManager>");
             SettingManager.Instance.LoadSettings(true);
             Assert.Equal(5, SettingManager.Instance.Language);
@@ -45,6 +47,9 @@ namespace PresentationAid.Tests
             SettingManager.Instance.LoadSettings(true);
 
             Assert.Equal(9, SettingManager.Instance.Language);
+            // Reading settings.xml leaves the user store as it was.
+            SettingManager.Instance.LoadSettings(false);
+            Assert.Equal(3, SettingManager.Instance.Language);
         }
     }
 }

@@ -117,11 +117,11 @@ namespace PresentationAid.Dialog
             switch (options)
             {
                 // These two options also show the system message box when an owner is given, and
-                // the styled dialog still opens after it.
+                // the styled dialog still opens after it. The system box takes no owner with them.
                 case MessageBoxOptions.DefaultDesktopOnly:
                 case MessageBoxOptions.ServiceNotification:
                     if (owner != null)
-                        System.Windows.MessageBox.Show(owner, messageBoxText, caption, button, icon, defaultResult, options);
+                        System.Windows.MessageBox.Show(messageBoxText, caption, button, icon, defaultResult, options);
                     break;
                 case MessageBoxOptions.RightAlign:
                     message.MessageBoxCaption.HorizontalAlignment = HorizontalAlignment.Right;

@@ -182,6 +182,10 @@ namespace PresentationAid.Settings
 
       public void SaveSettings()
       {
+         // An object that settings.xml is still being read into is not the instance yet, and its
+         // setters save nothing.
+         if (this != instance)
+            return;
          Logger.Trace("Method: SaveSettings - UseXml: {0}", useXml);
          if (useXml)
             SaveToXmlFile(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"settings.xml"));
@@ -216,13 +220,14 @@ namespace PresentationAid.Settings
       {
          var serializer = new XmlSerializer(typeof(SettingManager));
          // FileMode.Open throws if settings.xml does not exist yet.
-         var reader = new FileStream(file, FileMode.Open);
-         var newSettings = (SettingManager)serializer.Deserialize(reader);
-         // Replaces the singleton with the deserialized object; references to Instance taken
-         // before this call keep the old values. The new object keeps saving to the XML file.
-         newSettings.useXml = true;
-         instance = newSettings;
-         reader.Close();
+         using (var reader = new FileStream(file, FileMode.Open))
+         {
+            var newSettings = (SettingManager)serializer.Deserialize(reader);
+            // Replaces the singleton with the deserialized object; references to Instance taken
+            // before this call keep the old values. The new object keeps saving to the XML file.
+            newSettings.useXml = true;
+            instance = newSettings;
+         }
       }
 
       private void SaveToUserSettings()

@@ -273,9 +273,9 @@ namespace PresentationAid.Tabs
           // Select running sensor
           if (KinectSensorManager.Instance.KinectSensor == sensor)
           {
-            // The running sensor is selected by its position in KinectSensors. Any selection made
-            // here is ignored by the isLoading guard.
-            this.KinectSensorList.SelectedIndex = i;
+            // The item just added is selected, behind the placeholder when there is one. Any
+            // selection made here is ignored by the isLoading guard.
+            this.KinectSensorList.SelectedIndex = this.KinectSensorList.Items.Count - 1;
           }
 
           Logger.Trace("Method: LoadKinectSensors - TestedSensor, SensorNumber: {0}, Status: {1}, IsWindows: {2}, IsRunning: {3}", i, sensor.Status, sensor.IsWindowsKinect(), sensor.IsRunning);

@@ -70,7 +70,7 @@ namespace PresentationAid.Tabs
             };
 
             // A step whose icon was never set has a null Source, so ToString throws here; that is
-            // logged at trace level and the method returns an empty string.
+            // logged at trace level and the step reads as an error.
             try
             {
                 var fileName = System.IO.Path.GetFileName(imgSource.ToString());
@@ -87,7 +87,7 @@ namespace PresentationAid.Tabs
                 Logger.Trace("MethodDetail: GetStepSetting - Step: {0}, Exception: {1}", step, e.Message);
             }
 
-            return string.Empty;
+            return "error";
         }
 
 
@@ -226,6 +226,7 @@ namespace PresentationAid.Tabs
                                 MainTitle.Text += "waving either of your hand";
                                 break;
                             case GestureCommand.None:
+                                MainTitle.Text = "You can now start presentation in PowerPoint™";
                                 break;
                         }
                         MainTitle.Text += "!";

@@ -23,11 +23,10 @@ namespace PresentationAid.Tabs
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         private UpdateInfo updateInfo;
         /// <summary>
-        /// The tab starts as OutOfDate, so the constructor can only raise a visible change when it
-        /// asks for a different status; DisplayStatus ignores a request that matches the current
-        /// one.
+        /// The tab starts with no status, so the status the constructor asks for is always shown;
+        /// DisplayStatus ignores a request that matches the current one.
         /// </summary>
-        private UpdateDialogStatus updateStatus = UpdateDialogStatus.OutOfDate;
+        private UpdateDialogStatus? updateStatus;
 
         public SettingsTab()
         {
@@ -54,11 +53,8 @@ namespace PresentationAid.Tabs
                 DisplayStatus(UpdateDialogStatus.Checking);
             else
             {
-                // With a zero tick count, the day span is always far more than one, so this branch
-                // always picks OutOfDate. That equals the initial field value, so DisplayStatus
-                // returns at once and the update row shows no image, text or button change until
-                // another status arrives.
-                var lastUpdateCheck = new DateTime(0);
+                // A check more than a day ago, or none (zero ticks), shows OutOfDate.
+                var lastUpdateCheck = new DateTime(SettingManager.Instance.LastUpdateCheck);
                 DisplayStatus((DateTime.Now - lastUpdateCheck).TotalDays > 1 ? UpdateDialogStatus.OutOfDate : UpdateDialogStatus.UpToDate);
             }
         }
@@ -258,7 +254,7 @@ namespace PresentationAid.Tabs
 
         private void GestureEngineConfigureButtonClick(object sender, RoutedEventArgs e)
         {
-            Logger.Debug("Event: GestureEngineConfigureButtonClick - GestureEngine", KinectSensorManager.Instance.GestureEngine.GetType().Name);
+            Logger.Debug("Event: GestureEngineConfigureButtonClick - GestureEngine: {0}", KinectSensorManager.Instance.GestureEngine.GetType().Name);
 
             // ShowSettings returns false when the engine has no settings dialog, and that case is
             // reported to the user.
@@ -309,8 +305,8 @@ namespace PresentationAid.Tabs
             }
             else
             {
-                // After a failed apply, the displayed status is left as it was.
                 Logger.WarnException("Event: ApplyComplete", args.Exception);
+                DisplayStatus(UpdateDialogStatus.Error);
             }
         }
 
@@ -346,8 +342,8 @@ namespace PresentationAid.Tabs
 
         private void OnUpdateCheckFinished(object sender, OperationEventArgs args)
         {
-            // A missing UpdateInfo and an empty version list both count as up to date. A failed
-            // check follows the same path, and its exception is only logged.
+            // A missing UpdateInfo and an empty version list both count as up to date, unless the
+            // check failed.
             if (args.UpdateInfo != null && args.UpdateInfo.AvailableVersions.Count > 0)
             {
                 Logger.Debug("Event: UpdateCheckFinished - UpdateInfoVersionCount: {0}", args.UpdateInfo.AvailableVersions.Count);
@@ -359,7 +355,7 @@ namespace PresentationAid.Tabs
             else
             {
                 Logger.WarnException("Event: UpdateCheckFinished - NoUpdateVersion", args.Exception);
-                DisplayStatus(UpdateDialogStatus.UpToDate);
+                DisplayStatus(args.Exception != null ? UpdateDialogStatus.Error : UpdateDialogStatus.UpToDate);
             }
         }
 

@@ -56,8 +56,8 @@ namespace PresentationAid.Lib.GestureControllers
                 // The time is measured from when this person's block opened, not from their last
                 // gesture.
                 TimeSpan lastMove = DateTime.Now - lastRecognitions[e.TrackingId];
-                // Inside the block the incoming gesture is dropped, so only the gesture that
-                // opened the block sits in the list.
+                // Inside the block the incoming gesture is dropped: the gesture that opened the
+                // block has already fired.
                 if (lastMove.TotalMilliseconds > BlockSize)
                 {
                     Logger.Trace("EventDetail: GestureRecognized - LastSecondMove: {0}, BlockSize: {1}", (DateTime.Now - lastRecognitions[e.TrackingId]).TotalMilliseconds, BlockSize);
@@ -100,9 +100,9 @@ namespace PresentationAid.Lib.GestureControllers
             }
             else
             {
-                // A person's first gesture only opens a block and fires nothing; it fires only if
-                // the person gestures again after BlockSize and before cleanup.
-                gestureCommands.Add(e.TrackingId, new List<GestureCommand>{e.Command});
+                // A person's first gesture fires at once and opens their block.
+                GestureRecognized(this, e);
+                gestureCommands.Add(e.TrackingId, new List<GestureCommand>());
                 lastRecognitions.Add(e.TrackingId, DateTime.Now);
             }
 

@@ -58,9 +58,7 @@ namespace PresentationAid.Lib.GestureEngines
 				else if (trackedId == trackingId)
 				{
 					Logger.Debug("MethodDetail: ExecuteGesture - GestureByTrackingId");
-					// The result of the specific action is dropped here, so this path returns true
-					// even when nothing ran.
-					ExecuteSpecificGesture(gesture);
+					return ExecuteSpecificGesture(gesture);
 				}
 				else
 				{

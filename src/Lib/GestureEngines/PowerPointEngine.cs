@@ -237,11 +237,11 @@ namespace PresentationAid.Lib.GestureEngines
         public void SetMapping(GestureCommand gesture, SlideShowCommand pptCommand)
         {
             Logger.Debug("Method: SetMapping - Gesture: {0}, PptCommand: {1}", gesture.ToString(), pptCommand.ToString());
-            // ClearMapping runs before the update below, so a None command still ends up stored
-            // under the gesture.
+            // A None command removes the gesture's mapping.
             if (pptCommand == SlideShowCommand.None)
             {
                 ClearMapping(gesture);
+                return;
             }
 
             if (keyMapping.ContainsKey((gesture)))

@@ -139,7 +139,7 @@ namespace PresentationAid.Lib.Gestures
 			// Counts frames of the same posture. A different posture restarts the count at 1.
 			// Example: with target 10, the event can fire on the 11th matching call at the
 			// earliest.
-			if (accumulator[trackingId] < accumulatorTarget)
+			if (accumulator[trackingId] < accumulatorTarget || accumulatedPosture[trackingId] != posture)
 			{
 				if (accumulatedPosture[trackingId] != posture)
 				{

@@ -50,7 +50,7 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
                 var cb = new ComboBox();
                 var item = new ComboBoxItem { Content = new TextBlock(new Bold(new Run("Take Control"))) };
                 cb.Items.Add(item);
-                for (var j = 0; j < Enum.GetNames(typeof(Key)).Length; j++)
+                for (var j = 0; j <= (int)Enum.GetValues(typeof(Key)).Cast<Key>().Max(); j++)
                 {
                     item = new ComboBoxItem { Content = ((Key)j).ToString() };
                     cb.Items.Add(item);
@@ -62,7 +62,7 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
                 SettingGrid.Children.Add(cb);
 
                 cb = new ComboBox();
-                for (var j = 0; j < Enum.GetNames(typeof(Key)).Length; j++)
+                for (var j = 0; j <= (int)Enum.GetValues(typeof(Key)).Cast<Key>().Max(); j++)
                 {
                     var item2 = new ComboBoxItem { Content = ((Key)j).ToString() };
                     cb.Items.Add(item2);

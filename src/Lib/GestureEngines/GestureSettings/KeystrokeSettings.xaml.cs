@@ -68,10 +68,11 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
                 comboBox.Items.Add(controlcomboBoxItem);
 
                 // Add a Key Option for each item
-                for (int x = 0; x < Enum.GetNames(typeof (Key)).Length; x++)
+                for (int x = 0; x <= (int)Enum.GetValues(typeof(Key)).Cast<Key>().Max(); x++)
                 {
                     // The item at position x + 1 holds (Key)x, because "Take Control" takes
-                    // position 0.
+                    // position 0. Key has several names for some values, so the loop runs to the
+                    // highest value, not the count of names.
                     ComboBoxItem comboBoxItem = new ComboBoxItem { Content = ((Key)x).ToString() };
                     comboBox.Items.Add(comboBoxItem);
                 }
