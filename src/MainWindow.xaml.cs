@@ -588,14 +588,14 @@ namespace PresentationAid
         /// </summary>
         private void Update(object sender, EventArgs e)
         {
-            var all = new[]
+            var stepSettings = new[]
                 {
                     PresentationTabElement.GetStepSetting(1),
                     PresentationTabElement.GetStepSetting(2),
                     PresentationTabElement.GetStepSetting(3),
                 };
 
-            if (all.Any(s=> s == "error"))
+            if (stepSettings.Any(s=> s == "error"))
             {
                 // The icon and status text change only when the state changes, not on every 200 ms
                 // tick.
@@ -610,7 +610,7 @@ namespace PresentationAid
                 // ready next time.
                 hasMovedToTray = false;
             }
-            else if (all.Any(s=> s == "warning"))
+            else if (stepSettings.Any(s=> s == "warning"))
             {
                 if (applicationIconType != ApplicationIconType.Warning)
                 {
@@ -621,7 +621,7 @@ namespace PresentationAid
                 }
                 hasMovedToTray = false;
             }
-            else if (all.All(s=> s == "check"))
+            else if (stepSettings.All(s=> s == "check"))
             {
                 if (applicationIconType != ApplicationIconType.Ready)
                 {

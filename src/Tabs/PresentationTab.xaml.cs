@@ -261,9 +261,9 @@ namespace PresentationAid.Tabs
             Logger.Debug("Help Button Click.");
             // The action depends on the visible caption, not on the sender. A caption with no
             // matching case does nothing.
-            var senderButton = (string) HelpButton.Content;
+            var buttonCaption = (string) HelpButton.Content;
 
-            switch (senderButton)
+            switch (buttonCaption)
             {
                 case "MICROSOFT STORE":
                     Process.Start("http://www.microsoftstore.com/store/msstore/pd/Kinect-for-Windows/productID.244210600/");
@@ -277,8 +277,8 @@ namespace PresentationAid.Tabs
                 case "START TUTORIAL":
                     // This assumes the application's main window is a MainWindow; any other type
                     // makes the cast throw.
-                    var w = (MainWindow) Application.Current.MainWindow;
-                    w.DisplayGestureWindow();
+                    var mainWindow = (MainWindow) Application.Current.MainWindow;
+                    mainWindow.DisplayGestureWindow();
                     break;
             }
         }
@@ -347,12 +347,12 @@ namespace PresentationAid.Tabs
         private void SetStepSetting(int step, string icon, string title)
         {
             // The step must be 1 to 3; any other value throws IndexOutOfRangeException here.
-            var modeLabel = new[] { StepOneText, StepTwoText, StepThreeText };
+            var stepLabels = new[] { StepOneText, StepTwoText, StepThreeText };
 
             // The timer calls this every 200 ms with the same values. Returning when the label
             // text already matches skips reloading the bitmap and recomputing both titles on every
             // tick. Only the title is compared, so a new icon with an unchanged title is ignored.
-            if (modeLabel[step - 1].Text == title)
+            if (stepLabels[step - 1].Text == title)
             {
                 return;
             }
@@ -374,7 +374,7 @@ namespace PresentationAid.Tabs
 
             // The icon and label must both be set before the two calls below, because they read
             // the step state back from the icon file names.
-            modeLabel[step - 1].Text = title;
+            stepLabels[step - 1].Text = title;
 
             // Empty arguments make both methods derive their text from the current step icons.
             SetMainTitle(string.Empty);

@@ -55,10 +55,10 @@ namespace PresentationAid.Lib.GestureControllers
             {
                 // The time is measured from when this person's block opened, not from their last
                 // gesture.
-                TimeSpan lastMove = DateTime.Now - lastRecognitions[e.TrackingId];
+                TimeSpan sinceBlockOpened = DateTime.Now - lastRecognitions[e.TrackingId];
                 // Inside the block the incoming gesture is dropped: the gesture that opened the
                 // block has already fired.
-                if (lastMove.TotalMilliseconds > BlockSize)
+                if (sinceBlockOpened.TotalMilliseconds > BlockSize)
                 {
                     Logger.Trace("EventDetail: GestureRecognized - LastSecondMove: {0}, BlockSize: {1}", (DateTime.Now - lastRecognitions[e.TrackingId]).TotalMilliseconds, BlockSize);
                     if (gestureCommands[e.TrackingId].Count > 0)

@@ -15,7 +15,7 @@ namespace PresentationAid.Lib.GestureEngines
     /// </summary>
     public sealed class PowerPointEngine : GestureEngine
     {
-        private readonly Dictionary<GestureCommand, SlideShowCommand> keyMapping;
+        private readonly Dictionary<GestureCommand, SlideShowCommand> commandMapping;
         private readonly Application powerPointInstance;
 
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
@@ -23,7 +23,7 @@ namespace PresentationAid.Lib.GestureEngines
         public PowerPointEngine()
         {
             Logger.Trace("Init: PowerPointEngine");
-            keyMapping = new Dictionary<GestureCommand, SlideShowCommand>();
+            commandMapping = new Dictionary<GestureCommand, SlideShowCommand>();
 
             // Creates the application through the interop's Application class, which the
             // PowerPoint stand-in in stubs/ implements in memory.
@@ -110,21 +110,21 @@ namespace PresentationAid.Lib.GestureEngines
 
         public void ClearMapping(GestureCommand gesture)
         {
-            if (keyMapping.ContainsKey(gesture))
+            if (commandMapping.ContainsKey(gesture))
             {
                 Logger.Debug("Method: ClearMapping - Gesture: {0}", gesture.ToString());
-                keyMapping.Remove(gesture);
+                commandMapping.Remove(gesture);
             }
         }
 
         public SlideShowCommand GetMapping(GestureCommand gesture)
         {
-            if (!keyMapping.ContainsKey(gesture))
+            if (!commandMapping.ContainsKey(gesture))
             {
                 return SlideShowCommand.None;
             }
 
-            return keyMapping[gesture];
+            return commandMapping[gesture];
         }
 
         /// <summary>
@@ -133,10 +133,10 @@ namespace PresentationAid.Lib.GestureEngines
         /// </summary>
         public GestureCommand GetMapping(SlideShowCommand command)
         {
-            if (keyMapping.ContainsValue(command))
+            if (commandMapping.ContainsValue(command))
             {
                 Logger.Debug("Method: GetMapping - Command: {0}", command.ToString());
-                foreach (var entry in keyMapping)
+                foreach (var entry in commandMapping)
                 {
                     if (entry.Value == command)
                     {
@@ -161,7 +161,7 @@ namespace PresentationAid.Lib.GestureEngines
             mapBuilder.Append(ControlGesture);
             mapBuilder.Append(":TakeControl;");
 
-            foreach (KeyValuePair<GestureCommand, SlideShowCommand> entry in keyMapping)
+            foreach (KeyValuePair<GestureCommand, SlideShowCommand> entry in commandMapping)
             {
                 // An entry for the control gesture is left out so it is not written twice.
                 if (entry.Key != ControlGesture)
@@ -193,7 +193,7 @@ namespace PresentationAid.Lib.GestureEngines
                 {
                     // The map is cleared before parsing. If an entry fails part way, the default
                     // mapping replaces whatever was already parsed.
-                    keyMapping.Clear();
+                    commandMapping.Clear();
                     string[] splitMapping = map.Split(';');
 
                     foreach (string[] command in splitMapping.Select(command => command.Split(':')))
@@ -244,13 +244,13 @@ namespace PresentationAid.Lib.GestureEngines
                 return;
             }
 
-            if (keyMapping.ContainsKey((gesture)))
+            if (commandMapping.ContainsKey((gesture)))
             {
-                keyMapping[gesture] = pptCommand;
+                commandMapping[gesture] = pptCommand;
             }
             else
             {
-                keyMapping.Add(gesture, pptCommand);
+                commandMapping.Add(gesture, pptCommand);
             }
         }
 
@@ -258,10 +258,10 @@ namespace PresentationAid.Lib.GestureEngines
         {
             try
             {
-                if (keyMapping.ContainsKey(gesture))
+                if (commandMapping.ContainsKey(gesture))
                 {
                     Logger.Trace("Method: ExecuteSpecificGesture: Gesture: {0}",gesture.ToString());
-                    switch (keyMapping[gesture])
+                    switch (commandMapping[gesture])
                     {
                         case SlideShowCommand.StartStopSlideshow:
                             // One mapped gesture toggles the show: it exits a running slideshow,

@@ -40,8 +40,8 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
                 //Create a new Row in the Grid
                 this.SettingGrid.RowDefinitions.Add(new RowDefinition());
 
-                // Add the TextBlock - Key Name
-                TextBlock keyTitleTextBlock = new TextBlock
+                // Add the TextBlock - Gesture Name
+                TextBlock gestureTitleTextBlock = new TextBlock
                                                     {
                                                         Text = ((GestureCommand)i).ToString(),
                                                         Margin = new Thickness(15, 0, 15, 15),
@@ -51,21 +51,21 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
                 // The row number equals the GestureCommand value, so OnComboBoxSelectionChanged
                 // can cast the row straight back to the gesture. Row 0 is the Auto row from the
                 // XAML, and the loop starts at 1, so gesture value 0 gets no row.
-                Grid.SetRow(keyTitleTextBlock, i);
-                this.SettingGrid.Children.Add(keyTitleTextBlock);
+                Grid.SetRow(gestureTitleTextBlock, i);
+                this.SettingGrid.Children.Add(gestureTitleTextBlock);
 
                 #region AddComboBox
                 // Add a ComboBox
                 ComboBox comboBox = new ComboBox();
 
                 //Add a Control Item
-                ComboBoxItem controlcomboBoxItem = new ComboBoxItem
+                ComboBoxItem controlComboBoxItem = new ComboBoxItem
                                                         {
                                                             Content =
                                                                 new TextBlock(
                                                                         new Bold(new Run("Take Control")))
                                                         };
-                comboBox.Items.Add(controlcomboBoxItem);
+                comboBox.Items.Add(controlComboBoxItem);
 
                 // Add a Key Option for each item
                 for (int x = 0; x <= (int)Enum.GetValues(typeof(Key)).Cast<Key>().Max(); x++)
@@ -123,15 +123,15 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
         private void OnComboBoxSelectionChanged(Object sender, SelectionChangedEventArgs e)
         {
             //Get the Row number from the sender
-            var test = (ComboBox)sender;
+            var comboBox = (ComboBox)sender;
             // The row was set to the gesture value in CreateSettings, so it identifies which
             // gesture to update.
-            int row = Grid.GetRow(test);
+            int row = Grid.GetRow(comboBox);
 
             Logger.Trace("EventDetail: ComboBoxSelectionChanged - Row: {0}", row);
 
             //Set the Value of the mapping
-            if (test.SelectedIndex == 0)
+            if (comboBox.SelectedIndex == 0)
             {
                 Logger.Trace("EventDetail: ComboBoxSelectionChanged - SetControlGesture");
                 this.keystrokeEngine.ControlGesture = (GestureCommand)row;
@@ -145,10 +145,10 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
                     this.keystrokeEngine.ControlGesture = GestureCommand.None;
                 }
                 // For example, index 1 maps to Key value 0 and index 5 maps to Key value 4.
-                this.keystrokeEngine.SetMapping((GestureCommand)row, (Key)(test.SelectedIndex - 1)); // Shifting the Key down by 1
+                this.keystrokeEngine.SetMapping((GestureCommand)row, (Key)(comboBox.SelectedIndex - 1)); // Shifting the Key down by 1
             }
             //Special Case: Check to see if the Control Gesture was unchecked, release the hold
-            if (row == (int)keystrokeEngine.ControlGesture && test.SelectedIndex != 0)
+            if (row == (int)keystrokeEngine.ControlGesture && comboBox.SelectedIndex != 0)
             {
                 this.keystrokeEngine.ControlGesture = GestureCommand.None;
             }

@@ -38,8 +38,8 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
                 //Create a new Row in the Grid
                 this.SettingGrid.RowDefinitions.Add(new RowDefinition());
 
-                // Add the TextBlock - Key Name
-                TextBlock SlideShowCommandTextBlock = new TextBlock
+                // Add the TextBlock - Gesture Name
+                TextBlock gestureTitleTextBlock = new TextBlock
                                                     {
                                                         Text = ((GestureCommand)i).ToString(),
                                                         Margin = new Thickness(15, 0, 15, 15),
@@ -48,21 +48,21 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
                                                     };
                 // The row number equals the GestureCommand value, which the selection handler
                 // relies on to pick the gesture.
-                Grid.SetRow(SlideShowCommandTextBlock, i);
-                this.SettingGrid.Children.Add(SlideShowCommandTextBlock);
+                Grid.SetRow(gestureTitleTextBlock, i);
+                this.SettingGrid.Children.Add(gestureTitleTextBlock);
 
                 #region AddComboBox
                 // Add a ComboBox
                 ComboBox comboBox = new ComboBox();
 
                 //Add a Control Item
-                ComboBoxItem controlcomboBoxItem = new ComboBoxItem
+                ComboBoxItem controlComboBoxItem = new ComboBoxItem
                                                         {
                                                             Content =
                                                                 new TextBlock(
                                                                         new Bold(new Run("Take Control")))
                                                         };
-                comboBox.Items.Add(controlcomboBoxItem);
+                comboBox.Items.Add(controlComboBoxItem);
 
                 // Add a SlideShowCommand Option for each item
                 for (int x = 0; x < Enum.GetNames(typeof (SlideShowCommand)).Length; x++)
@@ -118,13 +118,13 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
         private void OnComboBoxSelectionChanged(Object sender, SelectionChangedEventArgs e)
         {
             //Get the Row number from the sender
-            var test = (ComboBox)sender;
-            int row = Grid.GetRow(test);
+            var comboBox = (ComboBox)sender;
+            int row = Grid.GetRow(comboBox);
 
-            Logger.Trace("EventDetail: ComboBoxSelectionChanged - Row: {0}, SelectedIndex: {1}", row, test.SelectedIndex);
+            Logger.Trace("EventDetail: ComboBoxSelectionChanged - Row: {0}, SelectedIndex: {1}", row, comboBox.SelectedIndex);
 
             //Set the Value of the mapping
-            if (test.SelectedIndex == 0)
+            if (comboBox.SelectedIndex == 0)
             {
                 Logger.Trace("EventDetail: ComboBoxSelectionChanged - SetControlGesture");
                 this.powerPointEngine.ControlGesture = (GestureCommand)row;
@@ -133,10 +133,10 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
             {
                 Logger.Trace("EventDetail: ComboBoxSelectionChanged - SetMapping");
                 // For example, index 1 maps to SlideShowCommand value 0.
-                this.powerPointEngine.SetMapping((GestureCommand)row, (SlideShowCommand)(test.SelectedIndex - 1)); // Shifting the SlideshowCommand down by 1
+                this.powerPointEngine.SetMapping((GestureCommand)row, (SlideShowCommand)(comboBox.SelectedIndex - 1)); // Shifting the SlideshowCommand down by 1
             }
             //Special Case: Check to see if the Control Gesture was unchecked, release the hold
-            if (row == (int)this.powerPointEngine.ControlGesture && test.SelectedIndex != 0)
+            if (row == (int)this.powerPointEngine.ControlGesture && comboBox.SelectedIndex != 0)
             {
                 this.powerPointEngine.ControlGesture = GestureCommand.None;
             }
