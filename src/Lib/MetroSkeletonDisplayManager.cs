@@ -212,8 +212,6 @@ namespace PresentationAid.Lib
                 Foreground = brush
             };
 
-            int controlId = KinectSensorManager.Instance.GestureEngine.ControlId;
-
             float cx, cy;
             GetCoordinates(centerId, joints, out cx, out cy);
             float bx, by;

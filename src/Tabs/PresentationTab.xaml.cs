@@ -396,11 +396,9 @@ namespace PresentationAid.Tabs
 
             if (powerPointEngine != null)
             {
-                var eng = powerPointEngine;
-
-                if (eng.IsRunning)
+                if (powerPointEngine.IsRunning)
                 {
-                    SetStepSetting(3, "check", "Microsoft PowerPoint™ " + eng.OfficeVersion + " is already running.");
+                    SetStepSetting(3, "check", "Microsoft PowerPoint™ " + powerPointEngine.OfficeVersion + " is already running.");
                 }
                 else
                 {

@@ -42,8 +42,7 @@ namespace PresentationAid.Lib.GestureEngines
             {
                 try
                 {
-                    bool filledSlideShowList = powerPointInstance.SlideShowWindows.Count > 0;
-                    return filledSlideShowList;
+                    return powerPointInstance.SlideShowWindows.Count > 0;
                 }
                 catch (Exception)
                 {
@@ -58,9 +57,7 @@ namespace PresentationAid.Lib.GestureEngines
             {
                 try
                 {
-                    bool result = powerPointInstance.Visible == Microsoft.Office.Core.MsoTriState.msoTrue;
-                    return result;
-                    
+                    return powerPointInstance.Visible == Microsoft.Office.Core.MsoTriState.msoTrue;
                 }
                 catch (Exception)
                 {
@@ -244,7 +241,7 @@ namespace PresentationAid.Lib.GestureEngines
                 return;
             }
 
-            if (commandMapping.ContainsKey((gesture)))
+            if (commandMapping.ContainsKey(gesture))
             {
                 commandMapping[gesture] = pptCommand;
             }
