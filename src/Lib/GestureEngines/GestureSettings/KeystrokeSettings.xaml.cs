@@ -147,11 +147,6 @@ namespace PresentationAid.Lib.GestureEngines.GestureSettings
                 // For example, index 1 maps to Key value 0 and index 5 maps to Key value 4.
                 this.keystrokeEngine.SetMapping((GestureCommand)row, (Key)(comboBox.SelectedIndex - 1)); // Shifting the Key down by 1
             }
-            //Special Case: Check to see if the Control Gesture was unchecked, release the hold
-            if (row == (int)keystrokeEngine.ControlGesture && comboBox.SelectedIndex != 0)
-            {
-                this.keystrokeEngine.ControlGesture = GestureCommand.None;
-            }
         }
     }
 }
